@@ -15,8 +15,8 @@ public sealed class CreateDB {
     }
 
     /// <summary>
-    /// Sets the path for TblMyHistory only, under a different AppData subfolder than GetFilePath,
-    /// so that table lives in a separate database file from the others.
+    /// Sets the path that CreateTblMyHistory uses; it names the same file as GetFilePath, so
+    /// TblMyHistory lives beside the other tables.
     /// </summary>
     static void SetDbPath() {
         var directoryPath =
@@ -34,10 +34,10 @@ public sealed class CreateDB {
     /// </summary>
     string GetFilePath() {
         var filePath =
-            string.Concat(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\UsakoDX",
-                @"\" + "T_Player_MVVM");
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TalbeDex",
+                "T_Player_MVVM");
         Directory.CreateDirectory(filePath);
-        return filePath + @"\T_Player_MVVM.db";
+        return Path.Combine(filePath, "T_Player_MVVM.db");
     }
 
     bool IsTable(string db_table) {
@@ -80,7 +80,7 @@ public sealed class CreateDB {
         CreateTblPlaylists();
         CreateTblResume();
         CreateTblTheme();
-        // Runs against the separate database path set by SetDbPath, not GetConnectionString.
+        // Opens the file through SetDbPath, which names the same file as GetConnectionString.
         CreateTblMyHistory();
     }
 

@@ -17,7 +17,7 @@ namespace EvvaRo.Repositories
 	/// opens its own connection and closes it on return, so no connection or transaction outlives a
 	/// call.
 	/// </summary>
-	public class UseDB
+	public partial class UseDB
 	{
 		/// <summary>
 		/// Relative default; overwritten by SetDbPath with the application data location before any
@@ -49,7 +49,7 @@ namespace EvvaRo.Repositories
 				connection.Open();
 
 				// 修正済みのSQLクエリ
-				var sql = @"select TblPhotos.* from TblPlaylists left join TblPhotos on TblPlaylists.tRegisterDateTime = TblPhotos.tRegisterDateTime where iTheme = " + theme.iTheme + @" order by tTitle;
+				var sql = @"select TblPhotos.* from TblPlaylists inner join TblPhotos on TblPlaylists.tRegisterDateTime = TblPhotos.tRegisterDateTime where iTheme = " + theme.iTheme + @" order by tTitle;
 ";
 
 				// Dapper を使用してデータを直接 TblPhotos にマッピング
@@ -356,7 +356,7 @@ namespace EvvaRo.Repositories
 			string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
 
 			// アプリ用フォルダのパスを作成
-			string folderPath = System.IO.Path.Combine(appDataPath, @"TalbeDex\T_Player_MVVM");
+			string folderPath = System.IO.Path.Combine(appDataPath, "TalbeDex", "T_Player_MVVM");
 
 			// フォルダが存在しない場合は作成
 			Directory.CreateDirectory(folderPath);

@@ -49,7 +49,7 @@ namespace EvvaRo.ViewModels
         public TblPhotosViewModel TblPhotosViewModel { get; }
 
         //その他のfield
-        readonly private string str_work_area = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\" + db_BGV;
+        readonly private static string str_work_area = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\" + db_BGV;
 
         private readonly TblThemeViewModel _themeViewModel;
         private readonly TblPlaylistsViewModel _playlistsViewModel;
@@ -427,7 +427,7 @@ namespace EvvaRo.ViewModels
         /// </summary>
         /// <param name="P_S_Path"></param>
         /// <returns></returns>
-        private async Task<BitmapImage> 静止画を返すAsync(string P_S_Path)
+        internal static async Task<BitmapImage> 静止画を返すAsync(string P_S_Path)
         {
             // Every failure path returns an empty BitmapImage instead of throwing, so one bad file
             // does not stop a whole playlist sync.
@@ -522,7 +522,7 @@ namespace EvvaRo.ViewModels
         /// </summary>
         /// <param name="str"></param>
         /// <returns></returns>
-        private string Get_thumbnail_name(string str)
+        private static string Get_thumbnail_name(string str)
         {
             //キャプチャのファイル名に使えない文字は削除する、以後ファイル名は文字を消した前提で行う
             //ローカルハードディスクの場合
@@ -583,7 +583,7 @@ namespace EvvaRo.ViewModels
         /// <summary>
         /// This calls Get_thumbnail_name, so checking for a thumbnail also creates its folder.
         /// </summary>
-        private bool Is_exist_thumnail(string file_name)
+        private static bool Is_exist_thumnail(string file_name)
         {
             return File.Exists(Get_thumbnail_name(file_name));
         }

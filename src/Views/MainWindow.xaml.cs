@@ -62,7 +62,7 @@ namespace EvvaRo.Views
         /// <summary>
         /// アプリケーション名とバージョン：1.4.1
         /// </summary>
-        private const string APP_NAME = "T_Player_MVVM 1.4.1";
+        public const string APP_NAME = "T_Player_MVVM 1.4.1";
 
         /// <summary>
         /// MainViewModelクラスのインスタンスを取得する
@@ -138,6 +138,15 @@ namespace EvvaRo.Views
 
             // ウインドウサイズ初期値：最大化
             WindowState = WindowState.Maximized;
+        }
+
+        /// <summary>
+        /// 画面遷移の追加データ（タイムスライスの対象）をSlicedMoviePageに渡す
+        /// </summary>
+        private void MainFrame_LoadCompleted(object sender, System.Windows.Navigation.NavigationEventArgs e)
+        {
+            if (e.Content is SlicedMoviePage page)
+                page.UpdatePhoto((EvvaRo.Models.TblPhotos)e.ExtraData);
         }
     }
 

@@ -2,7 +2,6 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using EvvaRo.Models;
-using EvvaRo.Services;
 using EvvaRo.ViewModels;
 
 namespace EvvaRo.Views
