@@ -25,13 +25,7 @@ public class ThumbnailToolBarButton
 {
     public ThumbnailToolBarButton(Icon icon, string tooltip)
     {
-        Icon = icon;
-        Tooltip = tooltip;
     }
-
-    public Icon Icon { get; }
-
-    public string Tooltip { get; }
 
     public event EventHandler? Click;
 }
