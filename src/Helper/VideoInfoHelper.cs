@@ -12,9 +12,8 @@ public class VideoInfoHelper
     {
         try
         {
-            // This path is relative, so it resolves against the process's current working
-            // directory, not the executable's folder.
-            var ffprobePath = @"DLLs\ffprobe.exe";
+            // 実行ファイルのフォルダの DLLs から探す（作業フォルダには依らない）
+            var ffprobePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"DLLs\ffprobe.exe");
 
             // ffprobeコマンドの実行オプション
             var psi = new ProcessStartInfo
@@ -40,14 +39,14 @@ public class VideoInfoHelper
             // ffprobeプロセスの作成と実行
             using (var process = Process.Start(psi))
             {
-                // Standard output is read to the end before WaitForExit, so a full pipe buffer
-                // cannot block the child process.
+                // Standard error is drained in the background and standard output is read to the
+                // end before WaitForExit, so neither full pipe buffer can block the child process.
+                process.BeginErrorReadLine();
                 var output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
 
-                // Parsing uses the current culture, so with a decimal-comma culture "12.5" may
-                // fail to parse or be read as a different number.
-                if (double.TryParse(output, out double seconds))
+                // ffprobe always writes a dot as the decimal separator, whatever the culture.
+                if (double.TryParse(output, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double seconds))
                 {
                     return TimeSpan.FromSeconds(seconds);
                 }

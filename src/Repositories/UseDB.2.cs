@@ -87,7 +87,7 @@ namespace EvvaRo.Repositories
 					connection.Open();
 
 					// テーブル削除の SQL コマンドを定義
-					string sql = @"DROP TABLE TblTheme;";
+					string sql = @"DROP TABLE IF EXISTS TblTheme;";
 					Dapper.SqlMapper.Execute(connection, sql);
 
 					var createDB = new CreateDB();

@@ -9,7 +9,7 @@ namespace EvvaRo.Utilities;
 
 /// <summary>
 /// Thin wrapper around the bundled ffmpeg and ffprobe executables in the DLLs folder next to the
-/// working directory, plus a Shell lookup for running time.
+/// executable, plus a Shell lookup for running time.
 /// </summary>
 public class ImageExtractor {
     /// <summary>
@@ -47,10 +47,9 @@ public class ImageExtractor {
     }
 
     /// <summary>
-    /// Relative path, so it resolves against the current working directory, not the executable's
-    /// folder.
+    /// Resolved against the executable's folder, so it does not depend on the working directory.
     /// </summary>
-    private static readonly string FfmpegPath = @"DLLs\ffmpeg.exe";
+    private static readonly string FfmpegPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"DLLs\ffmpeg.exe");
 
     public Image? ExtractImageByPipe(string inputMoviePath, TimeSpan extractTime) {
         using var process = new Process();
@@ -145,5 +144,5 @@ public class ImageExtractor {
         return movieTime;
     }
 
-    private static readonly string FfprobePath = @"DLLs\ffprobe.exe";
+    private static readonly string FfprobePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"DLLs\ffprobe.exe");
 }

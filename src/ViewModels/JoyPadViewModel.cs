@@ -1,5 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using SharpDX;
 using SharpDX.DirectInput;
 using System;
 using System.Windows;
@@ -98,7 +99,17 @@ public partial class JoyPadViewModel : ObservableObject
         // Covers the case where no device was found at startup.
         if (MyJoystick is null) return;
         // 現在の入力状態を取得
-        JoystickState state = MyJoystick.GetCurrentState();
+        JoystickState state;
+        try
+        {
+            state = MyJoystick.GetCurrentState();
+        }
+        catch (SharpDXException)
+        {
+            // 抜かれた・取得権を失った：取り直しを試み、このTickは何もしない
+            try { MyJoystick.Acquire(); } catch (SharpDXException) { }
+            return;
+        }
         if (state is null) return;
         bool[] buttons = state.Buttons;
         if (buttons is null || buttons.Length == 0) return;
@@ -213,8 +224,8 @@ public partial class JoyPadViewModel : ObservableObject
 								StatusText2 += " (テーマ選択 上)";
 								if (this.PlaylistsPageViewModel.TblThemeViewModel.SelectedTheme == null)
 								{
-									// Themes must not be empty here, or the index 0 lookup throws.
-									this.PlaylistsPageViewModel.TblThemeViewModel.SelectedTheme = this.PlaylistsPageViewModel.TblThemeViewModel.Themes[0]; // 何も選択されていなければ先頭のテーマを選択
+									// With no themes at all the selection stays empty.
+									this.PlaylistsPageViewModel.TblThemeViewModel.SelectedTheme = this.PlaylistsPageViewModel.TblThemeViewModel.Themes.FirstOrDefault(); // 何も選択されていなければ先頭のテーマを選択
 									break;
 								}
 								// 選択されているテーマのインデックスを取得して上移動
@@ -239,7 +250,7 @@ public partial class JoyPadViewModel : ObservableObject
 								StatusText2 += " (テーマ選択 下)";
 								if (this.PlaylistsPageViewModel.TblThemeViewModel.SelectedTheme == null)
 								{
-									this.PlaylistsPageViewModel.TblThemeViewModel.SelectedTheme = this.PlaylistsPageViewModel.TblThemeViewModel.Themes[0]; // 何も選択されていなければ先頭のテーマを選択
+									this.PlaylistsPageViewModel.TblThemeViewModel.SelectedTheme = this.PlaylistsPageViewModel.TblThemeViewModel.Themes.FirstOrDefault(); // 何も選択されていなければ先頭のテーマを選択
 									break;
 								}
 								// 選択されているテーマのインデックスを取得して下移動
@@ -278,6 +289,11 @@ public partial class JoyPadViewModel : ObservableObject
                     // 押し続けている間は処理済みフラグをリセットする
                     _handledButtons[i] = false;
                 }
+            }
+            else
+            {
+                // 離されたら処理済みフラグをリセットする（次の押下で再び処理する）
+                _handledButtons[i] = false;
             }
         }
         // 現在のボタン状態を次回の比較用に保存

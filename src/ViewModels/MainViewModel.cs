@@ -108,11 +108,11 @@ namespace EvvaRo.ViewModels
             ProgressOutputMP3Window.ProgressBar.IsIndeterminate = false;
             ProgressOutputMP3Window.ProgressBar.Maximum = ExternalSelectedPhotos.Count;
             int count = 0;
-            // --- 4. ここからループ処理 ---
-            foreach (var photo in ExternalSelectedPhotos)
+            // --- 4. ここからループ処理 ---（変換中も選択を変えられるので、開始時の選択の写しを回す）
+            foreach (var photo in ExternalSelectedPhotos.ToList())
             {
-                // MP3出力処理
-                OutputMP3(photo.tPath);
+                // MP3出力処理（ffmpeg の終了待ちで画面を止めないよう、別スレッドで行う）
+                await Task.Run(() => OutputMP3(photo.tPath));
                 // 進捗状況を更新
                 await ProgressOutputMP3Window.Dispatcher.InvokeAsync(() =>
                 {
@@ -167,11 +167,11 @@ namespace EvvaRo.ViewModels
             // ④ プロセス起動（ffmpeg）
             using (var proc = new Process())
             {
-                // ffmpeg is resolved relative to the working directory. ArgumentList passes each
+                // ffmpeg is resolved against the executable's folder. ArgumentList passes each
                 // entry as one argument, so paths containing spaces arrive intact.
                 proc.StartInfo = new ProcessStartInfo
                 {
-                    FileName = "DLLs/ffmpeg.exe",
+                    FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DLLs/ffmpeg.exe"),
                     CreateNoWindow = true,
                     UseShellExecute = false,
                     RedirectStandardOutput = true
@@ -185,8 +185,8 @@ namespace EvvaRo.ViewModels
                 }
 
                 proc.Start();
-                // Each conversion blocks until ffmpeg exits, so videos are processed one at a
-                // time, in selection order.
+                // Each conversion blocks its worker thread until ffmpeg exits; the caller awaits
+                // each one, so videos are processed one at a time, in selection order.
                 proc.WaitForExit();
             }
             return outputFolder;
@@ -576,7 +576,8 @@ namespace EvvaRo.ViewModels
 
             Directory.CreateDirectory(str_work_area + "\\" + driveName + "\\" + fileName);// ディレクトリを作成
 
-            string OutPutFile = str_work_area + "\\" + driveName + "\\" + fileName + "\\" + strLocalStoragePath + ".jpg";
+            // 拡張子も名前に残すので、同じフォルダの a.mp4 と a.mkv は別のサムネイルになる
+            string OutPutFile = str_work_area + "\\" + driveName + "\\" + fileName + "\\" + strLocalStoragePath + Path.GetExtension(str) + ".jpg";
 
             return OutPutFile;
         }

@@ -45,9 +45,9 @@ namespace EvvaRo.ViewModels
             // message replaces the whole collection reference rather than merging items.
             WeakReferenceMessenger.Default.Register<PlaylistsPageViewModel, ValueChangedMessage<ObservableCollection<TblPhotos>>>(this, (r, m) =>
             {
-                // Only the reference is swapped; no property change is raised, so bindings that
-                // read ExternalSelectedPhotos before the message keep the old collection.
+                // The reference is swapped and announced, so bound views move to the new collection.
                 ExternalSelectedPhotos = m.Value;
+                OnPropertyChanged(nameof(ExternalSelectedPhotos));
             });
         }
 

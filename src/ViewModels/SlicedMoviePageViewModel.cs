@@ -32,6 +32,9 @@ namespace EvvaRo.ViewModels
 
         private string WorkArea; // 一時保存場所
 
+        // 生成の世代：新しい表示が始まると、前の生成は止まる
+        private int スライス生成世代;
+
         [ObservableProperty]
         private MySliceTime selectedMySliceTime;
         [ObservableProperty]
@@ -149,11 +152,12 @@ namespace EvvaRo.ViewModels
             string Key2 = str.Substring(3, str.Length - 3);
 
 
-            // For a drive path such as C:\a\b\m.mp4, Key1 is "C" and Key2 is "a\b".
+            // For a drive path such as C:\a\b\m.mp4, Key1 is "C" and Key2 is "a\b"; for C:\m.mp4 at
+            // the root, Key2 is empty.
             if (pos > 0)
             {
                 Key1 = str.Substring(0, pos);
-                Key2 = str.Substring(pos + 2, str.Length - (pos + 2)).Substring(0, (str.Substring(pos + 2, str.Length - (pos + 2)).LastIndexOf(@"\")));
+                Key2 = str.Substring(pos + 2, str.Length - (pos + 2)).Substring(0, Math.Max(0, str.Substring(pos + 2, str.Length - (pos + 2)).LastIndexOf(@"\")));
             }
 
             // For a UNC path such as \\srv\share\m.mp4, the server is prefixed with "_" so it
@@ -181,11 +185,12 @@ namespace EvvaRo.ViewModels
         }
 
         /// <summary>
-        /// async void: an exception here cannot reach the caller, and overlapping calls can
-        /// interleave on the same TimeSlices.
+        /// async void: an exception here cannot reach the caller, so it is shown here. A newer call
+        /// stops an older one at its next step, so only the newest fills TimeSlices.
         /// </summary>
         private async void タイムスライスの表示(TblPhotos? photo)
         {
+            int 世代 = ++スライス生成世代;
             double 経過秒数;
             string thumbnail_name;
             string 再生位置表示;
@@ -214,7 +219,7 @@ namespace EvvaRo.ViewModels
                 return;
             }
 
-            ProgressWindowSlices progressWindowSlices;
+            ProgressWindowSlices? progressWindowSlices = null;
 
             try
             {
@@ -240,7 +245,7 @@ namespace EvvaRo.ViewModels
                 int cnt = 0;
 
                 経過秒数 = 0F;
-                while (経過秒数 < 再生長 / 1000d)
+                while (経過秒数 < 再生長 / 1000d && 世代 == スライス生成世代)
                 {
                     // Frames already on disk are reused; only missing seconds call the frame tool.
                     if (!Is_exist_thumnail_Slice(photo.tPath, (int)経過秒数))
@@ -301,8 +306,10 @@ namespace EvvaRo.ViewModels
 
                 progressWindowSlices.Close();
             }
-            catch
+            catch (Exception ex)
             {
+                progressWindowSlices?.Close();
+                MessageBox.Show("タイムスライスを作成できませんでした。\n" + ex.Message, "T_Player_MVVM", MessageBoxButton.OK, MessageBoxImage.Warning);
             }
 
         }
@@ -323,8 +330,8 @@ namespace EvvaRo.ViewModels
 
             if (!ファイル判別.Is_Movie(filePath)) return null;
 
-            var process = new System.Diagnostics.Process();
-            process.StartInfo.FileName = @"DLLs\ffmpeg.exe";
+            using var process = new System.Diagnostics.Process();
+            process.StartInfo.FileName = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"DLLs\ffmpeg.exe");
             // Putting -ss before -i seeks the input, which avoids decoding every frame from the
             // start.
             process.StartInfo.ArgumentList.Add("-ss");
@@ -343,7 +350,6 @@ namespace EvvaRo.ViewModels
             process.StartInfo.CreateNoWindow = true;
             process.StartInfo.UseShellExecute = false;
 
-            process.Start();
             process.Start();
 
             try
@@ -366,8 +372,8 @@ namespace EvvaRo.ViewModels
             if (経過秒数 < 0) return null;
 
             if (!ファイル判別.Is_Movie(filePath)) return null;
-            var process = new System.Diagnostics.Process();
-            process.StartInfo.FileName = @"DLLs\ffmpeg.exe";
+            using var process = new System.Diagnostics.Process();
+            process.StartInfo.FileName = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"DLLs\ffmpeg.exe");
             process.StartInfo.ArgumentList.Add("-ss");
             process.StartInfo.ArgumentList.Add(経過秒数.ToString());
             process.StartInfo.ArgumentList.Add("-i");

@@ -18,10 +18,10 @@ namespace EvvaRo.ViewModels
     {
         public TblPhotosViewModel TblPhotosViewModel { get; set; }
         /// <summary>
-        /// Holds the clipboard entry for copy and cut; starts as an empty object, not null, so
-        /// paste always finds a value.
+        /// Holds the clipboard entry for copy and cut; null until the first copy or cut, so a paste
+        /// before that does nothing.
         /// </summary>
-        [ObservableProperty] private TblPlaylists copiedPlaylists = new TblPlaylists();
+        [ObservableProperty] private TblPlaylists copiedPlaylists;
         [ObservableProperty] public ObservableCollection<TblPhotos> selectedPhotos = new ObservableCollection<TblPhotos>();  // 多重選択対応
         [ObservableProperty] private TblPlaylists selectedPlaylists; // 単一選択対応
 
@@ -171,16 +171,16 @@ namespace EvvaRo.ViewModels
         [RelayCommand]
         private void RightPasteSelectedPlaylists()
         {
-            // The clipboard object itself is changed and inserted, so a second paste reuses the
-            // same instance with a fresh timestamp.
-            var copyRoot = CopiedPlaylists;
+            // A copy of the clipboard entry is changed and inserted, so each paste makes its own
+            // playlist and the clipboard keeps pointing at the source.
+            var copyRoot = CopiedPlaylists?.Clone() as TblPlaylists;
             if (copyRoot == null)
                 return;
 
             // 中身をコピー
             var photos = UseDB.PhotosReadFromPlaylist(copyRoot.tRegisterDateTime);
             // 写真の日時を更新
-            string newDateTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            string newDateTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff");
             foreach (var photo in photos)
             {
                 // 各写真の日時を更新
@@ -225,10 +225,9 @@ namespace EvvaRo.ViewModels
             {
                 tPlaylistTitle = "新しいプレイリスト",
                 iTheme = currentTheme?.iTheme ?? 0,
-                tRegisterDateTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")
+                tRegisterDateTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff")
             };
-            // Uses the same second-precision key as other creations, so two quick creations can
-            // collide.
+            // The key has millisecond precision, so two quick creations get different keys.
             UseDB.InsertPlaylist(playlist);
             Playlists.Add(playlist);
             SelectedPlaylists = playlist;
@@ -334,7 +333,7 @@ namespace EvvaRo.ViewModels
             {
                 tPlaylistTitle = Path.GetFileName(folderPath),
                 iTheme = currentTheme?.iTheme ?? 0,
-                tRegisterDateTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")
+                tRegisterDateTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff")
             };
             // The playlist row is inserted and selected before its files, so the selection first
             // loads an empty list; the call at the end reloads it.

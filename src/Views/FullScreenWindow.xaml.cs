@@ -51,12 +51,17 @@ namespace EvvaRo.Views
                     // 再生中でなければ Play
                     if (_mediaPlayer.Media != null && !_mediaPlayer.IsPlaying)
                     {
-                        // The position is applied only after Play has started the media, and only
-                        // when it was not already playing.
+                        // Play starts the media asynchronously, so the position is applied once
+                        // playback has begun, and only when it was not already playing.
+                        EventHandler<EventArgs>? onPlaying = null;
+                        onPlaying = (_, _) => Dispatcher.BeginInvoke(new Action(() =>
+                        {
+                            _mediaPlayer.Playing -= onPlaying;
+                            // 呼び出し元から受け取った値で戻す
+                            _mediaPlayer.Time = originalTime;
+                        }));
+                        _mediaPlayer.Playing += onPlaying;
                         _mediaPlayer.Play();
-
-                        // 呼び出し元から受け取った値で戻す
-                        _mediaPlayer.Time = originalTime;
                     }
                 }), System.Windows.Threading.DispatcherPriority.Loaded);
             };

@@ -239,7 +239,7 @@ namespace EvvaRo.Views
 		{
 			Mouse.OverrideCursor = Cursors.Arrow;
 			// mouseHideTimer is still null until the first MouseMove has created it.
-			mouseHideTimer.Stop();
+			mouseHideTimer?.Stop();
 		}
 
 		private void Page_Loaded(object sender, RoutedEventArgs e)

@@ -43,8 +43,8 @@ namespace EvvaRo.Views
             if (経過秒数 < 0) return null;
             if (!ファイル判別.Is_Movie(filePath)) return null;
 
-            var process = new Process();
-            process.StartInfo.FileName = @"DLLs\ffmpeg.exe";
+            using var process = new Process();
+            process.StartInfo.FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"DLLs\ffmpeg.exe");
             // Seeking with -ss before -i grabs one frame at that second and writes it as an image
             // to stdout.
             foreach (var arg in new[] { "-ss", 経過秒数.ToString(), "-i", filePath, "-vframes", "1", "-f", "image2", "pipe:1" })
@@ -57,8 +57,8 @@ namespace EvvaRo.Views
             Bitmap? bm = null;
             try
             {
-                // Reads the frame straight from ffmpeg's stdout pipe; the process is not awaited
-                // or disposed here.
+                // Reads the frame straight from ffmpeg's stdout pipe; the process is disposed on
+                // return.
                 bm = new Bitmap(process.StandardOutput.BaseStream);
             }
             catch

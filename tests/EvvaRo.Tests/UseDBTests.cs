@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using EvvaRo.Models;
 using EvvaRo.Repositories;
+using EvvaRo.ViewModels;
 using Xunit;
 
 // Each test points ApplicationData (XDG_CONFIG_HOME) and the working folder at a place of its own.
@@ -44,6 +45,25 @@ public class UseDBTests
         UseDB.DeletePlaylist("2026-01-01 00:00:01");
         Assert.Empty(UseDB.PlaylistsReadFromDB(3));
         Assert.Single(UseDB.PlaylistsReadFromDB(4));
+    }
+
+    [Fact]
+    public void PastingTheCopiedPlaylistTwiceMakesTwoNewPlaylists()
+    {
+        UseDB.InsertPlaylist(new TblPlaylists { tRegisterDateTime = "2026-01-01 00:00:01", iTheme = 0, tPlaylistTitle = "a" });
+        var playlists = new TblPlaylistsViewModel(new TblPlaylistsModel());
+        playlists.SelectedPlaylists = playlists.Playlists.Single();
+        playlists.RightCopySelectedPlaylistsCommand.Execute(null);
+
+        playlists.RightPasteSelectedPlaylistsCommand.Execute(null);
+        var first = playlists.SelectedPlaylists;
+        var firstKey = first.tRegisterDateTime;
+        Thread.Sleep(2); // キーはミリ秒まで
+        playlists.RightPasteSelectedPlaylistsCommand.Execute(null);
+
+        Assert.Equal(firstKey, first.tRegisterDateTime);
+        Assert.NotSame(first, playlists.SelectedPlaylists);
+        Assert.Equal(3, UseDB.PlaylistsReadFromDB(0).Select(p => p.tRegisterDateTime).Distinct().Count());
     }
 
     [Fact]
