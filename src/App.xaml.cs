@@ -78,19 +78,19 @@ namespace EvvaRo
             var btnPrevious = new ThumbnailToolBarButton(iconPrevious, "前の曲を再生");
             // Each handler looks up the view model at click time, so a null instance skips the
             // command instead of throwing.
-            btnPrevious.Click += (s, e) => (Application.Current as EvvaRo.App)?.VideoPageViewModelInstance?.PlayPreviousVideoCommand.Execute(null);
+            btnPrevious.Click += (s, e) => VideoPageViewModelInstance?.PlayPreviousVideoCommand.Execute(null);
 
             var btnPlay = new ThumbnailToolBarButton(iconPlay, "再生・一時停止");
-            btnPlay.Click += (s, e) => (Application.Current as EvvaRo.App)?.VideoPageViewModelInstance?.PlayPauseVideoCommand.Execute(null);
+            btnPlay.Click += (s, e) => VideoPageViewModelInstance?.PlayPauseVideoCommand.Execute(null);
 
             var btnNext = new ThumbnailToolBarButton(iconNext, "次の曲を再生");
-            btnNext.Click += (s, e) => (Application.Current as EvvaRo.App)?.VideoPageViewModelInstance?.PlayNextVideoCommand.Execute(null);
+            btnNext.Click += (s, e) => VideoPageViewModelInstance?.PlayNextVideoCommand.Execute(null);
 
             var btnVolumeUp = new ThumbnailToolBarButton(iconVolumeUp, "音量 Up");
-            btnVolumeUp.Click += (s, e) => (Application.Current as EvvaRo.App)?.VideoPageViewModelInstance?.VolumeUpCommand.Execute(null);
+            btnVolumeUp.Click += (s, e) => VideoPageViewModelInstance?.VolumeUpCommand.Execute(null);
 
             var btnVolumeDown = new ThumbnailToolBarButton(iconVolumeDown, "音量 Down");
-            btnVolumeDown.Click += (s, e) => (Application.Current as EvvaRo.App)?.VideoPageViewModelInstance?.VolumeDownCommand.Execute(null);
+            btnVolumeDown.Click += (s, e) => VideoPageViewModelInstance?.VolumeDownCommand.Execute(null);
 
             // ボタンをツールバーに追加
             taskbarManager.ThumbnailToolBars.AddButtons(handle,
@@ -106,16 +106,14 @@ namespace EvvaRo
         {
             base.OnStartup(e);
 
-            var app = (App)Current;
-
             // コマンドライン引数解析
             var (filePath, startTime) = ParseCommandLineArgs();
             // The parsed values are applied only when arguments were passed. With none, both stay
             // null and the playlists page opens.
             if (e.Args.Length > 0)
             {
-                app.StartupFilePath = filePath;
-                app.StartupTime = startTime;
+                StartupFilePath = filePath;
+                StartupTime = startTime;
             }
 
             // DB 初期化
@@ -163,15 +161,15 @@ namespace EvvaRo
             mainWindow.VideoPageViewModel = videoPageVM;
 
             // 起動時にページ切り替え
-            if (app.StartupFilePath == null)
+            if (StartupFilePath == null)
             {
                 // With no file argument the playlists page is shown; otherwise playback opens
                 // directly.
-                mainWindow.MainFrame.Navigate(app.PlaylistsPageInstance);
+                mainWindow.MainFrame.Navigate(PlaylistsPageInstance);
             }
             else
             {
-                mainWindow.MainFrame.Navigate(app.VideoPlayerPageInstance);
+                mainWindow.MainFrame.Navigate(VideoPlayerPageInstance);
             }
 
             // MainWindow が表示された後に ThumbnailToolbar を作る
@@ -188,7 +186,6 @@ namespace EvvaRo
                 }
             };
 
-            mainWindow.Show();
             mainWindow.Show();
         }
 
