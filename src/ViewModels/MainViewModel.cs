@@ -56,7 +56,7 @@ namespace EvvaRo.ViewModels
         private readonly TblPhotosViewModel _photosViewModel;
         private readonly PlaylistsPageViewModel _playlistsPageViewModel;
 
-        //外部向けのプロパティ:追加したソース
+        //外部向けのプロパティ
         public ObservableCollection<TblPhotos> ExternalSelectedPhotos { get; set; } = new ObservableCollection<TblPhotos>();
 
         /// <summary>
@@ -84,7 +84,7 @@ namespace EvvaRo.ViewModels
         [RelayCommand]
         public async Task OutputMP3()
         {
-            // --- 1. 処理開始のバリデーション（任意） ---
+            // 処理開始のバリデーション
             if (ExternalSelectedPhotos.Count == 0)
             {
                 // Nothing is started and no window opens when nothing is selected.
@@ -95,20 +95,19 @@ namespace EvvaRo.ViewModels
                 return;
             }
 
-            // --- 3. 進捗用ウィンドウを用意 ---
+            // 進捗用ウィンドウを用意
             var ProgressOutputMP3Window = new ProgressOutputMP3Window();
             ProgressOutputMP3Window.Owner = Application.Current.MainWindow;
             ProgressOutputMP3Window.Show();
 
             // Showをすぐに実行してしまうとProgressBarの初期値（最大値）が反映されないため少し待つ
-            ProgressOutputMP3Window.Show();
             // This short wait lets the window render before Maximum is set. Without it, the
             // initial value of the bar is not reflected.
             await Task.Delay(100);
             ProgressOutputMP3Window.ProgressBar.IsIndeterminate = false;
             ProgressOutputMP3Window.ProgressBar.Maximum = ExternalSelectedPhotos.Count;
             int count = 0;
-            // --- 4. ここからループ処理 ---（変換中も選択を変えられるので、開始時の選択の写しを回す）
+            // ここからループ処理（変換中も選択を変えられるので、開始時の選択の写しを回す）
             foreach (var photo in ExternalSelectedPhotos.ToList())
             {
                 // MP3出力処理（ffmpeg の終了待ちで画面を止めないよう、別スレッドで行う）
@@ -127,19 +126,18 @@ namespace EvvaRo.ViewModels
                 await Task.Delay(10);
             }
 
-            // --- 5. 進捗用ウィンドウを閉じる ---
+            // 進捗用ウィンドウを閉じる
             ProgressOutputMP3Window.Close();
 
-            // --- 6. 出力先フォルダをエクスプローラーで開く ---
+            // 出力先フォルダをエクスプローラーで開く
             string outputFolder = Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + "\\" + "T_Player_MVVM";
             // The folder is created again here so that Explorer can open it even if no conversion
             // created it.
             Directory.CreateDirectory(outputFolder);
-            string OpenFolder = outputFolder;
             System.Diagnostics.Process.Start(
                         new System.Diagnostics.ProcessStartInfo
                         {
-                            FileName = OpenFolder,
+                            FileName = outputFolder,
                             UseShellExecute = true
                         }
                     );
@@ -225,7 +223,7 @@ namespace EvvaRo.ViewModels
                 return;
             }
 
-            // 1. 既存の写真リストを取得（PathリストとDB上の最大順序を取得）
+            // 既存の写真リストを取得（PathリストとDB上の最大順序を取得）
             var existingPhotos = UseDB.PhotosReadFromPlaylist(selectedPlaylist.tRegisterDateTime);
             var firstPhoto = existingPhotos.FirstOrDefault();
             if (firstPhoto == null || string.IsNullOrEmpty(firstPhoto.tPath))
@@ -239,12 +237,12 @@ namespace EvvaRo.ViewModels
                 return;
             }
 
-            // 3. フォルダ内の対象ファイルを取得
+            // フォルダ内の対象ファイルを取得
             var allFiles = Directory.GetFiles(sourceDir)
                 .Where(f => ファイル判別.IsSupportedMedia(f))
                 .ToList();
 
-            // 4. 「フォルダにあるが、プレイリストにない」ファイルを抽出
+            // 「フォルダにあるが、プレイリストにない」ファイルを抽出
             var newFiles = allFiles.Where(f => !existingPhotos.Any(p => p.tPath == f)).ToList();
             // New items continue after the current highest order. With a maximum of 7, two new
             // files get 8 and 9, so the existing order is kept.
@@ -265,7 +263,7 @@ namespace EvvaRo.ViewModels
                     newPhoto);
             }
 
-            // 5. 追加があったことをUIに通知（完了メッセージなど）
+            // 追加があったことをUIに通知
             MessageBox.Show($"{newFiles.Count} 件の新しい項目を追加しました。", "同期完了");
 
             //最新反映
