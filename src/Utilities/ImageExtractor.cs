@@ -18,10 +18,9 @@ public class ImageExtractor {
     /// <param name="InputMoviePath">動画ファイルの名前</param>
     /// <param name="OutputPicturePath">切り出した画像ファイルの名前</param>
     public void ExtractImageToLocalStorage(string InputMoviePath, string OutputPicturePath) {
-        var imageExtractor = new ImageExtractor();
         // Always grabs the frame 10 seconds in; a video shorter than that yields no image, and
         // nothing here reports it.
-        imageExtractor.ExtractImage2LocalStorage(InputMoviePath, OutputPicturePath, TimeSpan.FromSeconds(10));
+        ExtractImage2LocalStorage(InputMoviePath, OutputPicturePath, TimeSpan.FromSeconds(10));
     }
 
     /// <summary>
@@ -87,19 +86,18 @@ public class ImageExtractor {
             //shellのNameSpaceメソッドへ、取り出したディレクトリパスを与えます
             Folder directory = shell.NameSpace(Path.GetDirectoryName(fullName));
             //dirからファイル名を与え、渡したファイルのFolderItemを取得します
-            var driver = directory.ParseName(Path.GetFileName(fullName));
+            var folderItem = directory.ParseName(Path.GetFileName(fullName));
 
             //発見したFolderItemのプロパティから「再生時間」の値を取得します
             //引数の27で再生時間のプロパティNOを指定します
-            var duration = directory.GetDetailsOf(driver, 27);
+            var duration = directory.GetDetailsOf(folderItem, 27);
             //先頭から時間・分・秒の2桁ずつを取り出します
-            var splitedDuration = duration;
             // Assumes the Shell detail text is "hh:mm:ss" with two-digit fields at offsets 0, 3
             // and 6, e.g. "01:23:45" gives 1 h 23 min 45 s; any other layout throws and falls
             // through to zero.
-            var hour = int.Parse(splitedDuration.Substring(0, 2));
-            var minute = int.Parse(splitedDuration.Substring(3, 2));
-            var second = int.Parse(splitedDuration.Substring(6, 2));
+            var hour = int.Parse(duration.Substring(0, 2));
+            var minute = int.Parse(duration.Substring(3, 2));
+            var second = int.Parse(duration.Substring(6, 2));
             return new TimeSpan(hour, minute, second);
         } catch {
             // An empty detail string, a missing file or a non-video file all end up here as
