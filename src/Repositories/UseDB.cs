@@ -153,18 +153,15 @@ namespace EvvaRo.Repositories
 
 		public static List<TblPhotos> PhotosReadFromPlaylist(string playlistDateTime)
 		{
-			var tPhotos = new ObservableCollection<TblPhotos>(PhotosReadFromDB(playlistDateTime));
-			return tPhotos.ToList();
+			return PhotosReadFromDB(playlistDateTime).ToList();
 		}
 		/// <summary>
 		/// Highest iOrder in the playlist, or 0 when it has no videos, so 0 also means empty.
 		/// </summary>
 		public static int GetMaxOrderInPlaylist(string playlistDateTime)
 		{
-			var tPhotos = new ObservableCollection<TblPhotos>(PhotosReadFromDB(playlistDateTime));
-			List<TblPhotos> tPhotosList = tPhotos.ToList();
 			int max = 0;
-			foreach (var item in tPhotosList)
+			foreach (var item in PhotosReadFromDB(playlistDateTime))
 			{
 				if (max < item.iOrder)
 				{
@@ -334,12 +331,12 @@ namespace EvvaRo.Repositories
 			{
 				connection.Open();
 				var sql = "SELECT * FROM TblHearts WHERE tPath = @tPath;";
-				var TblHearts = connection.Query<TblHearts>(sql, new { tPath = videoPath }).ToList();
+				var hearts = connection.Query<TblHearts>(sql, new { tPath = videoPath }).ToList();
 
 				// Only the first matching row is read; more than one row for a path would leave
 				// the rest ignored.
-				if (TblHearts.Count > 0)
-					return new ObservableCollection<TblHearts>(TblHearts)[0].iHeart;
+				if (hearts.Count > 0)
+					return hearts[0].iHeart;
 				else
 					return 0;
 			}
