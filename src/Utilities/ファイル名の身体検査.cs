@@ -53,7 +53,7 @@ public class ファイル名の身体検査 {
         // not whole code points.
         var temp = Regex.Replace(input, emojiPattern, "");
         // 正規表現を使用して絵文字や特定の記号を削除
-        var bodyExamination = @"[？！「」『』]";
-        return Regex.Replace(temp, bodyExamination, "");
+        var symbolPattern = @"[？！「」『』]";
+        return Regex.Replace(temp, symbolPattern, "");
     }
 }

@@ -39,14 +39,14 @@ public partial class JoyPadViewModel : ObservableObject
 		this.PlaylistsPageViewModel = playlistsPageViewModel;
 
 		// タイマーで定期的に状態を取得（必要に応じて間隔を調整してください）
-        DispatcherTimer temporaryTimer = new DispatcherTimer
+        DispatcherTimer pollTimer = new DispatcherTimer
         {
             Interval = TimeSpan.FromMilliseconds(50)
         };
         // DispatcherTimer ticks on the UI thread, so PollGamepad can read MainWindow and change
         // view model properties directly.
-        temporaryTimer.Tick += (s, e) => PollGamepad();
-        temporaryTimer.Start();
+        pollTimer.Tick += (s, e) => PollGamepad();
+        pollTimer.Start();
     }
 
     // DirectInputの初期化（ここでは単純な例）

@@ -8,9 +8,7 @@ using EvvaRo.Models;
 using EvvaRo.Repositories;
 using EvvaRo.Views;
 using EvvaRo.ViewModels;
-using System.Collections.ObjectModel;
 using System.Windows;
-using System.Windows.Controls;
 
 namespace EvvaRo.ViewModels
 {

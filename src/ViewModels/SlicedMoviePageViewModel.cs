@@ -260,11 +260,7 @@ namespace EvvaRo.ViewModels
                                 var encoderParams = new System.Drawing.Imaging.EncoderParameters(1);
                                 encoderParams.Param[0] = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.Quality, 90L);
 
-                                // This disposes the same bitmap as the outer using.
-                                using (var imgToSave = bitmap)
-                                {
-                                    imgToSave?.Save(savePath, encoder, encoderParams);
-                                }
+                                bitmap?.Save(savePath, encoder, encoderParams);
                             }
                             catch
                             {

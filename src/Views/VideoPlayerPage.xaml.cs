@@ -272,7 +272,7 @@ namespace EvvaRo.Views
 				};
 				// StartupFilePath is cleared below, so returning to this page later does not
 				// replay the startup file.
-				vm.PlayVideo(tblPhoto, (long)time, isResume: true);
+				vm.PlayVideo(tblPhoto, time, isResume: true);
 				// 初回の再生のみ
 				app.StartupFilePath = null;
 			}
